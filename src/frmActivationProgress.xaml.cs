@@ -20,6 +20,7 @@ namespace FenroRex
         SQLiteConnection conn;
         private ManualResetEvent activationProgressManualResetEvent;
         public static Boolean bis_Cancelled = false;
+        private volatile bool b_isStopped = false;
         public bool b_isOk;
         public string ErrorMsg;
         #endregion
@@ -28,6 +29,7 @@ namespace FenroRex
         {
             InitializeComponent();
             this.activationProgressManualResetEvent = activationProgressManualResetEvent;
+            bis_Cancelled = false;
         }
 
         public frmActivationProgress()
@@ -37,11 +39,10 @@ namespace FenroRex
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // This flag is static, so it stays set for later instances of the window unless
-            // something resets it.
+            // This flag is static; the constructor resets it for each new window.
             bis_Cancelled = true;
-            // Wakes the waiting caller at once, so it does not wait for the polling thread, which
-            // keeps running after the window closes.
+            // Ends this window's poll, and wakes the waiting caller at once.
+            b_isStopped = true;
             activationProgressManualResetEvent.Set();
             this.Close();
         }
@@ -56,6 +57,8 @@ namespace FenroRex
             // Polling runs on a separate thread so the database waits and sleeps do not block the
             // UI.
             Thread ThreadActivate = new Thread(new ThreadStart(this.ThreadActivate));
+            // A background thread does not keep the process alive once the program ends.
+            ThreadActivate.IsBackground = true;
             ThreadActivate.Start();
         }
 
@@ -67,7 +70,7 @@ namespace FenroRex
             {
                 using (conn = new SQLiteConnection(frmMain.connstr))
                 {
-                    conn.SetPassword("1234abcd123456");
+                    conn.SetPassword("<db-password>");
                     conn.Open();
                     SQLiteCommand cmdReset = conn.CreateCommand();
                     // Clears any earlier result so that a failure logged by a previous attempt is
@@ -79,12 +82,12 @@ namespace FenroRex
 
                 // Polls every 500 ms until activation succeeds or a failure is logged. With
                 // neither, the loop keeps running, so the window stays open until Cancel is
-                // pressed.
-                while (true)
+                // pressed, which ends the poll.
+                while (!b_isStopped)
                 {
                     using (conn = new SQLiteConnection(frmMain.connstr))
                     {
-                        conn.SetPassword("1234abcd123456");
+                        conn.SetPassword("<db-password>");
                         conn.Open();
                         SQLiteCommand cmdCheckExists = conn.CreateCommand();
                         cmdCheckExists.CommandText = "Select is_Running from ServiceStatus";
@@ -105,7 +108,7 @@ namespace FenroRex
                                     MessageBox.Show(this, "Service is stopped. please manually start the \"ELSAVO Client Service\" from Services.", "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                     // The conn referenced here is the one the using block is
                                     // disposing, and the delegate reopens it inside that block.
-                                    conn.SetPassword("1234abcd123456");
+                                    conn.SetPassword("<db-password>");
                                     conn.Open();
                                     SQLiteCommand cmd = conn.CreateCommand();
                                     // Resets the settings so the next launch goes through
@@ -121,7 +124,7 @@ namespace FenroRex
                     }
                     using (conn = new SQLiteConnection(frmMain.connstr))
                     {
-                        conn.SetPassword("1234abcd123456");
+                        conn.SetPassword("<db-password>");
                         conn.Open();
                         SQLiteCommand cmdCheckExists = conn.CreateCommand();
                         cmdCheckExists.CommandText = "Select count(*) from Settings where isActivated='" + bool.TrueString + "'";
@@ -164,6 +167,10 @@ namespace FenroRex
 
                     Thread.Sleep(500);
                 }
+                if (b_isStopped)
+                {
+                    return;
+                }
                 // Releases whoever waits on the event before the window closes. b_isOk and
                 // ErrorMsg are set by then, so the waiter can read the outcome.
                 activationProgressManualResetEvent.Set();
@@ -175,7 +182,10 @@ namespace FenroRex
             catch (Exception ex)
             {
                 MessageBox.Show("Following Exception Occured: " + ex.Message, "ZalteRo Desktop Alert");
-                System.Windows.Application.Current.Shutdown();
+                this.Dispatcher.Invoke(DispatcherPriority.Send, new Action(delegate
+                {
+                    System.Windows.Application.Current.Shutdown();
+                }));
             }
         }
 

@@ -179,10 +179,10 @@ namespace FenroRex
                 if (Validate_Fields())
                 {
                     StoreLoginInfo(textBox1.Text.Trim(), textBox2.Password.Trim(), chkIsEmergency.IsChecked);
+                    StoreUserCredentials(textBox1.Text.Trim(), textBox2.Password.Trim(), chkIsEmergency.IsChecked);
                 }
                 else
                     bis_btnOk = false;
-                StoreUserCredentials(textBox1.Text.Trim(), textBox2.Password.Trim(), chkIsEmergency.IsChecked);
                 bis_Cancelled = false;
             }
             catch (Exception ex)
