@@ -74,7 +74,7 @@ namespace FenroRex
 
             Int32 port;
             bool Isinnumeric = Int32.TryParse(txt3.Text, out port);
-            if (Isinnumeric == false)
+            if (Isinnumeric == false || port < 1 || port > 65535)
             {
                 MessageBox.Show("Invalid Port.", "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
@@ -435,11 +435,14 @@ namespace FenroRex
                         this.frmMain.onConfigMain(this);
                     }
                 }
-                this.Closing += Window_Closing;
             }
             catch (Exception x)
             {
                 MessageBox.Show("Following Exception Occured: " + x.Message, "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                this.Closing += Window_Closing;
             }
         }
 
@@ -515,7 +518,7 @@ namespace FenroRex
 
         private string GetAttachmentPath()
         {
-            return this.fenroRexDirectoryPath + "Attachment";
+            return this.fenroRexDirectoryPath + "\\Attachment";
         }
 
         /// <summary>
