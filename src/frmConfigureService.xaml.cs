@@ -54,26 +54,26 @@ namespace FenroRex
         {
             lblErr.Content = string.Empty;
 
-            if (txt2.Text.Trim().Length == 0)
+            if (txtServerAddress.Text.Trim().Length == 0)
             {
                 lblErr.Content = "Server Address can't be empty";
                 return false;
             }
 
-            if (txt3.Text.Trim().Length == 0)
+            if (txtPort.Text.Trim().Length == 0)
             {
                 lblErr.Content = "Port can't be empty";
                 return false;
             }
            
-            if (txt3.Text.Length > 5)
+            if (txtPort.Text.Length > 5)
             {
                 MessageBox.Show("Invalid Port.", "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
 
             Int32 port;
-            bool Isinnumeric = Int32.TryParse(txt3.Text, out port);
+            bool Isinnumeric = Int32.TryParse(txtPort.Text, out port);
             if (Isinnumeric == false || port < 1 || port > 65535)
             {
                 MessageBox.Show("Invalid Port.", "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -183,12 +183,12 @@ namespace FenroRex
                                     }
                                     else if (reader.Name == "HLServer_Address")
                                     {
-                                        txt2.Text = reader.ReadString();
+                                        txtServerAddress.Text = reader.ReadString();
                                         reader.Read();
                                     }
                                     else if (reader.Name == "HLServer_Port")
                                     {
-                                        txt3.Text = reader.ReadString();
+                                        txtPort.Text = reader.ReadString();
                                         reader.Read();
                                     }
                                     else if (reader.Name == "HLServer_UserId")
@@ -263,7 +263,7 @@ namespace FenroRex
         /// </summary>
         /// <param name="sender">Sender object</param>
         /// <param name="e">Key Event argument</param>
-        private void txt2_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        private void txtServerAddress_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
@@ -277,7 +277,7 @@ namespace FenroRex
         /// </summary>
         /// <param name="sender">Sender object</param>
         /// <param name="e">Key Event argument</param>
-        private void txt3_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        private void txtPort_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
@@ -339,11 +339,11 @@ namespace FenroRex
                         writer.WriteEndElement();
                         writer.WriteWhitespace("\n");
                         writer.WriteStartElement("HLServer_Address");
-                        writer.WriteString(txt2.Text);
+                        writer.WriteString(txtServerAddress.Text);
                         writer.WriteEndElement();
                         writer.WriteWhitespace("\n");
                         writer.WriteStartElement("HLServer_Port");
-                        writer.WriteString(txt3.Text);
+                        writer.WriteString(txtPort.Text);
                         writer.WriteEndElement();
                         writer.WriteWhitespace("\n");
                         writer.WriteStartElement("HLServer_ServiceName");

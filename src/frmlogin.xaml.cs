@@ -44,14 +44,14 @@ namespace FenroRex
             lblErrorUserId.Content = lblErrorPassword.Content = string.Empty;
             if (chkIsEmergency.IsChecked == false)
             {
-                if (textBox1.Text.Trim().Length == 0)
+                if (txtUserId.Text.Trim().Length == 0)
                 {
                     lblErrorUserId.Content = "User ID is not Provided.";
                     return false;
                 }
                 else
                 {
-                    if (textBox2.Password.Trim().Length == 0)
+                    if (txtPassword.Password.Trim().Length == 0)
                     {
                         lblErrorPassword.Content = "Password is not Provided.";
                         return false;
@@ -86,7 +86,7 @@ namespace FenroRex
                             userId = xmlreader.ReadString();
                             if (userId != EMERGENCY_USER_NAME)
                             {
-                                textBox1.Text = userId;
+                                txtUserId.Text = userId;
                             }
                             xmlreader.Read();
                         }
@@ -126,8 +126,8 @@ namespace FenroRex
 
         private void chkIsEmergency_Checked(object sender, RoutedEventArgs e)
         {
-            textBox1.IsEnabled = textBox2.IsEnabled = false;
-            textBox1.Text = textBox2.Password = string.Empty;
+            txtUserId.IsEnabled = txtPassword.IsEnabled = false;
+            txtUserId.Text = txtPassword.Password = string.Empty;
             lblErrorUserId.Content = lblErrorPassword.Content = string.Empty;            
         }
 
@@ -145,7 +145,7 @@ namespace FenroRex
         /// char, when the shift key is held down and user pressed D1,D2 keys to type invalid
         /// chars. 
         /// </summary>
-        private void textBox2_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void txtPassword_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key.ToString() == "\r")
             {
@@ -178,8 +178,8 @@ namespace FenroRex
             {
                 if (Validate_Fields())
                 {
-                    StoreLoginInfo(textBox1.Text.Trim(), textBox2.Password.Trim(), chkIsEmergency.IsChecked);
-                    StoreUserCredentials(textBox1.Text.Trim(), textBox2.Password.Trim(), chkIsEmergency.IsChecked);
+                    StoreLoginInfo(txtUserId.Text.Trim(), txtPassword.Password.Trim(), chkIsEmergency.IsChecked);
+                    StoreUserCredentials(txtUserId.Text.Trim(), txtPassword.Password.Trim(), chkIsEmergency.IsChecked);
                 }
                 else
                     bis_btnOk = false;
@@ -200,10 +200,10 @@ namespace FenroRex
 
         private void chkIsEmergency_Unchecked(object sender, RoutedEventArgs e)
         {
-            textBox1.IsEnabled = textBox2.IsEnabled = true;
+            txtUserId.IsEnabled = txtPassword.IsEnabled = true;
         }
 
-        private void textBox1_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        private void txtUserId_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
@@ -211,7 +211,7 @@ namespace FenroRex
             }
         }
 
-        private void textBox2_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        private void txtPassword_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
@@ -219,7 +219,7 @@ namespace FenroRex
             }
         }
 
-        private void textBox1_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
+        private void txtUserId_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
             string str = e.Text;
             if ((str.Equals("!") || str.Equals("$") || str.Equals("#") || str.Equals("@") || str.Equals("|")
@@ -231,7 +231,7 @@ namespace FenroRex
                 e.Handled = true;
         }
 
-        private void textBox2_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
+        private void txtPassword_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
             if (Validate_Char(e.Text))
                 e.Handled = true;
