@@ -56,10 +56,10 @@ namespace FenroRex
         {
             // Polling runs on a separate thread so the database waits and sleeps do not block the
             // UI.
-            Thread ThreadActivate = new Thread(new ThreadStart(this.ThreadActivate));
+            Thread threadActivate = new Thread(new ThreadStart(this.ThreadActivate));
             // A background thread does not keep the process alive once the program ends.
-            ThreadActivate.IsBackground = true;
-            ThreadActivate.Start();
+            threadActivate.IsBackground = true;
+            threadActivate.Start();
         }
 
         #region Methods

@@ -73,8 +73,8 @@ namespace FenroRex
             }
 
             Int32 port;
-            bool Isinnumeric = Int32.TryParse(txtPort.Text, out port);
-            if (Isinnumeric == false || port < 1 || port > 65535)
+            bool isNumeric = Int32.TryParse(txtPort.Text, out port);
+            if (isNumeric == false || port < 1 || port > 65535)
             {
                 MessageBox.Show("Invalid Port.", "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
@@ -208,7 +208,7 @@ namespace FenroRex
                             reader.Close();
                         }
 
-                        this.SetEmergrncyUserCheckbox(strUserId, strPassword);
+                        this.SetEmergencyUserCheckbox(strUserId, strPassword);
                     }
                 }
             }
@@ -317,7 +317,7 @@ namespace FenroRex
                 {
                     string hklm = "HKEY_LOCAL_MACHINE";
                     var value = Microsoft.Win32.Registry.GetValue(hklm + "\\SOFTWARE\\Zaltero ELSAVO-Client\\Config\\", "DBSourceDir", "Return this default if NoSuchName does not exist.");
-                    string strComputerName = (string)value;
+                    string strDBSourceDir = (string)value;
 
                     using (SQLiteConnection conn = new SQLiteConnection(frmMain.connstr))
                     {
@@ -330,7 +330,7 @@ namespace FenroRex
                         conn.Close();
                     }
 
-                    using (XmlTextWriter writer = new System.Xml.XmlTextWriter(strComputerName + "\\HLFenroRex_config.xml", null))
+                    using (XmlTextWriter writer = new System.Xml.XmlTextWriter(strDBSourceDir + "\\HLFenroRex_config.xml", null))
                     {
                         writer.WriteStartDocument();
                         writer.WriteStartElement("XMPPClient_ServerSettings");
@@ -528,15 +528,15 @@ namespace FenroRex
         /// <param name="e">event argument</param>
         private void chkEmergencyUser_Checked(object sender, RoutedEventArgs e)
         {
-            this.HandleEmergrncyUserCheckboxState(chkEmergencyUser.IsChecked);
+            this.HandleEmergencyUserCheckboxState(chkEmergencyUser.IsChecked);
         }
 
         private void chkEmergencyUser_Unchecked(object sender, RoutedEventArgs e)
         {
-            this.HandleEmergrncyUserCheckboxState(chkEmergencyUser.IsChecked);
+            this.HandleEmergencyUserCheckboxState(chkEmergencyUser.IsChecked);
         }
 
-        private void HandleEmergrncyUserCheckboxState(bool? isChecked)
+        private void HandleEmergencyUserCheckboxState(bool? isChecked)
         {
             if (isChecked.HasValue && isChecked.Value)
             {
@@ -550,7 +550,7 @@ namespace FenroRex
             }
         }
 
-        private void SetEmergrncyUserCheckbox(string userId, string password)
+        private void SetEmergencyUserCheckbox(string userId, string password)
         {
             if (userId == EMERGENCY_USER_NAME)
             {
