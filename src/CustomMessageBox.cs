@@ -22,8 +22,7 @@ namespace FenroRex
             topmostForm.Show();
             topmostForm.Focus();
 
-            MessageBoxResult mr = MessageBox.Show(topmostForm, message, title, buttons, MessageBoxImage.Asterisk);
-            return mr;
+            return MessageBox.Show(topmostForm, message, title, buttons, MessageBoxImage.Asterisk);
         }
     }
 }

@@ -154,7 +154,7 @@ namespace FenroRex
                             {
 
                                 // Only the first ErrorLog row is consulted.
-                                bool bResult = dt.Rows[0]["is_Ok"].ToString() == "1" ? true : false;
+                                bool bResult = dt.Rows[0]["is_Ok"].ToString() == "1";
                                 if (bResult == false)
                                 {
                                     b_isOk = false;

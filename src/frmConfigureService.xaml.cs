@@ -105,7 +105,7 @@ namespace FenroRex
             int number;
             foreach (var item in octets)
             {
-                if (int.TryParse(item.ToString(), out number))
+                if (int.TryParse(item, out number))
                 {
                     if ((!number.ToString().Length.Equals(item.Length)) || (number < 0 || number > 255))
                     {
@@ -144,7 +144,7 @@ namespace FenroRex
             }
             catch (System.Exception x)
             {
-                MessageBox.Show("Following Error Occured: " + @x.Message, "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show("Following Error Occured: " + x.Message, "ZalteRo Desktop Alert", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
 
@@ -174,8 +174,7 @@ namespace FenroRex
                         {
                             while (reader.Read())
                             {
-                                XmlNodeType nType = reader.NodeType;
-                                if (nType == XmlNodeType.Element)
+                                if (reader.NodeType == XmlNodeType.Element)
                                 {
                                     if (reader.Name == "HLServer_Carrier_Name")
                                     {
@@ -315,9 +314,7 @@ namespace FenroRex
                 this.Closing -= Window_Closing;
                 if (this.Validate_Fields())
                 {
-                    string hklm = "HKEY_LOCAL_MACHINE";
-                    var value = Microsoft.Win32.Registry.GetValue(hklm + "\\SOFTWARE\\Zaltero ELSAVO-Client\\Config\\", "DBSourceDir", "Return this default if NoSuchName does not exist.");
-                    string strDBSourceDir = (string)value;
+                    string strDBSourceDir = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Zaltero ELSAVO-Client\\Config\\", "DBSourceDir", "Return this default if NoSuchName does not exist.");
 
                     using (SQLiteConnection conn = new SQLiteConnection(frmMain.connstr))
                     {
@@ -490,9 +487,7 @@ namespace FenroRex
             {
                 frmAbt = new frmAbout();
                 var windowInteropHelper = new WindowInteropHelper(frmAbt);
-                var p = Process.GetCurrentProcess();
-                var value = p.MainWindowHandle;
-                windowInteropHelper.Owner = value;
+                windowInteropHelper.Owner = Process.GetCurrentProcess().MainWindowHandle;
                 frmAbt.Show();
             }
             else
@@ -501,18 +496,14 @@ namespace FenroRex
                 frmAbt = null;
                 frmAbt = new frmAbout();
                 var windowInteropHelper = new WindowInteropHelper(frmAbt);
-                var p = Process.GetCurrentProcess();
-                var value = p.MainWindowHandle;
-                windowInteropHelper.Owner = value;
+                windowInteropHelper.Owner = Process.GetCurrentProcess().MainWindowHandle;
                 frmAbt.Show();
             }
         }
 
         private string GetFenroRexDirectoryPath()
         {
-            string hklm = "HKEY_LOCAL_MACHINE";
-            var value = Microsoft.Win32.Registry.GetValue(hklm + "\\SOFTWARE\\Zaltero ELSAVO-Client\\Config\\", "DBSourceDir", "Return this default if NoSuchName does not exist.");
-            strregKey = (string)value;
+            strregKey = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Zaltero ELSAVO-Client\\Config\\", "DBSourceDir", "Return this default if NoSuchName does not exist.");
             return strregKey;
         }
 

@@ -66,8 +66,7 @@ namespace FenroRex
             const string userRoot = "HKEY_LOCAL_MACHINE";
             const string subkey = "SOFTWARE\\Zaltero ELSAVO-Client\\Config\\";
             const string keyDir = userRoot + "\\" + subkey;
-            object o = Registry.GetValue(keyDir, "DBSourceDir", "Return this default if NoSuchName does not exist.");
-            string strRegistryValueData = (string)o;
+            string strRegistryValueData = (string)Registry.GetValue(keyDir, "DBSourceDir", "Return this default if NoSuchName does not exist.");
            
             //*************************************************************
             //                  Read User Info from Config File
@@ -314,8 +313,7 @@ namespace FenroRex
                 const string userRoot = "HKEY_LOCAL_MACHINE";
                 const string subkey = "SOFTWARE\\Zaltero ELSAVO-Client\\Config\\";
                 const string keyDir = userRoot + "\\" + subkey;
-                object o = Registry.GetValue(keyDir, "DBSourceDir", "Return this default if NoSuchName does not exist.");
-                string strRegistryValueData = (string)o;
+                string strRegistryValueData = (string)Registry.GetValue(keyDir, "DBSourceDir", "Return this default if NoSuchName does not exist.");
 
                 //*************************************************************
                 //                  Write User Info to Config File
